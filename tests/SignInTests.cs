@@ -1,26 +1,31 @@
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 namespace RemoteAppServer.Tests
 {
-    public class SignInTests
+    public class SignInTests : StandInTest
     {
         [Fact]
         public void SignInToAServerThatIsNotThereReturnsZeroWithTheConnectionError()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
             RemoteAppServerClient client = new RemoteAppServerClient();
-            client.Set_Appserver("127.0.0.1", port.ToString());
+            client.Set_Appserver("127.0.0.1", FreePort());
 
             int result = client.ProgramLogin(new object[] { "ana" }, out object dataOut, out string error);
 
             Assert.Equal(0, result);
             Assert.Equal(0, dataOut);
             Assert.Contains("127.0.0.1", error);
+        }
+
+        [Fact]
+        public void AUserSignsInAndAnEmptyUserIsRefused()
+        {
+            Assert.Equal(0, Client.ProgramLogin(new object[] { "ana" }, out object dataOut, out string error));
+            Assert.Equal(new object[] { "ana" }, dataOut);
+            Assert.Equal("", error);
+
+            Assert.Equal(1, Client.ProgramLogin(new object[] { "" }, out _, out error));
+            Assert.Equal("A user is needed to sign in", error);
         }
     }
 }
