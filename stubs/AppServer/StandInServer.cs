@@ -71,7 +71,7 @@ namespace AppServerStandIn
                 // Preamble: version, mode, via, known encoding, until the preamble end record.
                 for (int record = ReadByte(stream); record != 0x0C; record = ReadByte(stream))
                 {
-                    ReadBytes(stream, record == 0x00 ? 2 : record == 0x02 ? ReadSize(stream) : 1);
+                    stream.ReadExactly(new byte[record == 0x00 ? 2 : record == 0x02 ? ReadSize(stream) : 1]);
                 }
                 stream.WriteByte(0x0B);
                 MessageEncoder encoder = new BinaryMessageEncodingBindingElement().CreateMessageEncoderFactory().CreateSessionEncoder();
@@ -162,13 +162,6 @@ namespace AppServerStandIn
         {
             int value = stream.ReadByte();
             return value < 0 ? throw new EndOfStreamException() : value;
-        }
-
-        private static byte[] ReadBytes(Stream stream, int count)
-        {
-            byte[] bytes = new byte[count];
-            stream.ReadExactly(bytes);
-            return bytes;
         }
 
         private static int ReadSize(Stream stream)
