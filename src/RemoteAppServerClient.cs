@@ -45,8 +45,11 @@ namespace RemoteAppServer
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new wrapper is created on every call. The previous channel is not closed here,
-            // only replaced.
+            // A new wrapper is created on every call. The previous channel is aborted and replaced.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             KactusDiscovery.ServiceWrapper<RemoteAppServer.ServiceReference.IAppServerService> factory = new KactusDiscovery.ServiceWrapper<RemoteAppServer.ServiceReference.IAppServerService>(valueA, valueB);
             com = factory.Channel;
         }
@@ -84,15 +87,10 @@ namespace RemoteAppServer
                 }
                 return oResult;
             }
-            catch (TimeoutException)
+            catch (TimeoutException objException)
             {
-                InicializaServer();
-                object oResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oResult == null)
-                {
-                    return DBNull.Value;
-                }
-                return oResult;
+                // The server may already have applied the delta, so a timeout is not retried.
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
             }
             catch (Exception objException)
             {
@@ -188,7 +186,7 @@ namespace RemoteAppServer
             }
             catch (TimeoutException objException)
             {
-                // Unlike AS_ApplyUpdates and AS_GetRecords, a timeout here is not retried. It is
+                // Unlike AS_GetRecords, a timeout here is not retried. It is
                 // reported with the inactivity message.
                 throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
             }
@@ -545,14 +543,10 @@ namespace RemoteAppServer
                 pDataOUT = xt;
                 return (xrestul);
             }
-            catch (TimeoutException)
+            catch (TimeoutException objException)
             {
-                InicializaServer();
-                object[] objData = (object[])pDataIN;
-                object[] xt;
-                int xrestul = com.EjecutarSQL(objData, out xt, out pStError);
-                pDataOUT = xt;
-                return (xrestul);
+                // The server may already have run the statement, so a timeout is not retried.
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
             }
             catch (Exception objException)
             {

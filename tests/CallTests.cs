@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace RemoteAppServer.Tests
@@ -56,6 +57,10 @@ namespace RemoteAppServer.Tests
             Assert.Equal(2, Client.EjecutarSQL(new object[] { "SELECT 1", 7 }, out object dataOut, out string error));
             Assert.Equal(new object[] { "SELECT 1", 7 }, dataOut);
             Assert.Equal("", error);
+
+            TimeOutNextReply();
+            Assert.Throws<COMException>(() => Client.EjecutarSQL(new object[] { "INSERT" }, out _, out _));
+            Assert.Single(Server.Log, "[ana] EjecutarSQL({INSERT})");
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using Midas;
 using Xunit;
 
@@ -33,6 +34,10 @@ namespace RemoteAppServer.Tests
             Assert.Equal(new object[] { "" }, Server.Params["clientes"]);
 
             Assert.Equal("clientes", provider.AS_GetProviderNames());
+
+            TimeOutNextReply();
+            Assert.Throws<COMException>(() => provider.AS_ApplyUpdates("clientes", "eva", 0, out errorCount, ref ownerData));
+            Assert.Equal(new object[] { "ana", "luis", "eva" }, provider.AS_GetRecords("clientes", -1, out recsOut, 0, null, ref parameters, ref ownerData));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceModel;
 using AppServerStandIn;
 using Xunit;
 
@@ -22,6 +24,14 @@ namespace RemoteAppServer.Tests
         protected void SignIn()
         {
             Assert.Equal(0, Client.ProgramLogin(new object[] { "ana" }, out _, out _));
+        }
+
+        /// <summary>Holds the next reply past the client's operation timeout, after the server ran the call.</summary>
+        protected void TimeOutNextReply()
+        {
+            object channel = typeof(RemoteAppServerClient).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Client);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.FromMilliseconds(200);
+            Server.ReplyDelay = 1000;
         }
 
         public void Dispose()

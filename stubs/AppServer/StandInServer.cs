@@ -26,6 +26,8 @@ namespace AppServerStandIn
         public readonly Dictionary<string, List<object>> Rows = new Dictionary<string, List<object>>();
         public readonly Dictionary<string, object> Params = new Dictionary<string, object>();
         public readonly List<string> Log = new List<string>();
+        /// <summary>Milliseconds that the next reply is held after its call has run.</summary>
+        public int ReplyDelay;
 
         public StandInServer(int port)
         {
@@ -128,6 +130,7 @@ namespace AppServerStandIn
                     throw new InvalidOperationException("Sign in first: call ProgramLogin before " + method.Name);
                 }
                 object result = method.Invoke(session, args);
+                Thread.Sleep(Interlocked.Exchange(ref ReplyDelay, 0));
                 reply = Message.CreateMessage(request.Version, action + "Response", new ReplyWriter(method, result, args));
             }
             catch (Exception exception)
