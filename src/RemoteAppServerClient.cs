@@ -20,8 +20,8 @@ namespace RemoteAppServer
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public RemoteAppServerClient()
@@ -31,7 +31,7 @@ namespace RemoteAppServer
         {
             // Rebuilds the channel from the stored endpoint values. Until Set_Appserver has been
             // called at least once, both values are null.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Replays the last login payload. A return of 1 is treated as failure and raised with
             // the server's error text. ProgramLogin returns 0 on a communication failure or
             // timeout, so a reconnect against an unreachable server does not throw here, and the
@@ -41,16 +41,16 @@ namespace RemoteAppServer
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // A new wrapper is created on every call. The previous channel is aborted and replaced.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            KactusDiscovery.ServiceWrapper<RemoteAppServer.ServiceReference.IAppServerService> factory = new KactusDiscovery.ServiceWrapper<RemoteAppServer.ServiceReference.IAppServerService>(valueA, valueB);
+            KactusDiscovery.ServiceWrapper<RemoteAppServer.ServiceReference.IAppServerService> factory = new KactusDiscovery.ServiceWrapper<RemoteAppServer.ServiceReference.IAppServerService>(host, port);
             com = factory.Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -3,15 +3,15 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a sessionful channel of contract T to the application server at valueA (host name or
-    /// address) on TCP port valueB, over net.tcp without security.
+    /// Opens a sessionful channel of contract T to the application server at host (a name or an
+    /// address) on the TCP port given, over net.tcp without security.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/");
+            EndpointAddress address = new EndpointAddress("net.tcp://" + host + ":" + port + "/");
             ChannelFactory<T> factory = new ChannelFactory<T>(binding, address);
             Channel = factory.CreateChannel();
         }
