@@ -22,7 +22,7 @@ namespace RemoteAppServer
         private string g_Txterror;
         private string g_host;
         private string g_port;
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public RemoteAppServerClient()
         {
@@ -90,7 +90,7 @@ namespace RemoteAppServer
             catch (TimeoutException objException)
             {
                 // The server may already have applied the delta, so a timeout is not retried.
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -188,7 +188,7 @@ namespace RemoteAppServer
             {
                 // Unlike AS_GetRecords, a timeout here is not retried. It is
                 // reported with the inactivity message.
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -213,7 +213,7 @@ namespace RemoteAppServer
             }
             catch (TimeoutException objException)
             {
-                throw new COMException(objException.GetType().FullName + Message);
+                throw new COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -238,7 +238,7 @@ namespace RemoteAppServer
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -263,7 +263,7 @@ namespace RemoteAppServer
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -289,7 +289,7 @@ namespace RemoteAppServer
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -364,11 +364,11 @@ namespace RemoteAppServer
             {
                 // Generic does not reconnect. A dropped session is reported with the inactivity
                 // message, so the user has to sign in again.
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -393,11 +393,11 @@ namespace RemoteAppServer
             {
                 // These methods use two spaces between the type name and the message. The AS_*
                 // methods put no separator between them.
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -419,11 +419,11 @@ namespace RemoteAppServer
             }
             catch (CommunicationException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -448,11 +448,11 @@ namespace RemoteAppServer
             }
             catch (CommunicationException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -476,11 +476,11 @@ namespace RemoteAppServer
             }
             catch (CommunicationException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -503,11 +503,11 @@ namespace RemoteAppServer
             }
             catch (CommunicationException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException objException)
             {
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception objException)
             {
@@ -546,7 +546,7 @@ namespace RemoteAppServer
             catch (TimeoutException objException)
             {
                 // The server may already have run the statement, so a timeout is not retried.
-                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(objException.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception objException)
             {
