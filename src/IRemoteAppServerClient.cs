@@ -1,6 +1,4 @@
 using System;
-using Microsoft.Win32;
-using System.ServiceModel;
 using System.Runtime.InteropServices;
 [assembly: ComVisible(false)]
 namespace RemoteAppServer

@@ -1,10 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using KactusDiscovery;
 using RemoteAppServer.ServiceReference;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
-using RemoteAppServer;
 
 namespace RemoteAppServer
 {
