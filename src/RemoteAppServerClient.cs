@@ -278,11 +278,11 @@ namespace RemoteAppServer
             {
                 throw new System.Runtime.InteropServices.COMException(objException.Message);
             }
-            catch (CommunicationException xj)
+            catch (CommunicationException objException)
             {
                 // AS_Execute never reconnects. Both a communication failure and a timeout are
                 // raised straight to the caller.
-                throw new System.Runtime.InteropServices.COMException(xj.Message);
+                throw new System.Runtime.InteropServices.COMException(objException.Message);
             }
             catch (TimeoutException objException)
             {
@@ -301,9 +301,9 @@ namespace RemoteAppServer
                 // login after a reconnect. It is stored even if the call that follows fails.
                 g_data_in = p_data_in;
                 object[] objData = (object[])p_data_in;
-                object[] xt;
-                int nRetorno = com.ProgramLogin(objData, out xt, out p_txtError);
-                p_data_out = xt;
+                object[] objDataOut;
+                int nRetorno = com.ProgramLogin(objData, out objDataOut, out p_txtError);
+                p_data_out = objDataOut;
                 return (nRetorno);
             }
             catch (System.ServiceModel.FaultException objException)
@@ -347,9 +347,9 @@ namespace RemoteAppServer
             try
             {
           
-                object[] objData2;
-                int iReturn = com.Generic(objData, out objData2);
-                pDataOUT = objData2;
+                object[] objDataOut;
+                int iReturn = com.Generic(objData, out objDataOut);
+                pDataOUT = objDataOut;
                 return (iReturn);
                  
             }
@@ -463,8 +463,7 @@ namespace RemoteAppServer
             {
             
                 object[] objData = (object[])pDataIN;
-                int xt = com.GenerarRMT(objData);
-                return (xt);
+                return com.GenerarRMT(objData);
                 
             }
             catch (System.ServiceModel.FaultException objException)
@@ -518,10 +517,10 @@ namespace RemoteAppServer
             {
            
                 object[] objData = (object[])pDataIN;
-                object[] xt;
-                int xrestul = com.EjecutarSQL(objData, out xt, out pStError);
-                pDataOUT = xt;
-                return (xrestul);
+                object[] objDataOut;
+                int nRetorno = com.EjecutarSQL(objData, out objDataOut, out pStError);
+                pDataOUT = objDataOut;
+                return (nRetorno);
                 
             }
             catch (System.ServiceModel.FaultException objException)
@@ -535,10 +534,10 @@ namespace RemoteAppServer
                 // second time.
                 InicializaServer();
                 object[] objData = (object[])pDataIN;
-                object[] xt;
-                int xrestul = com.EjecutarSQL(objData, out xt, out pStError);
-                pDataOUT = xt;
-                return (xrestul);
+                object[] objDataOut;
+                int nRetorno = com.EjecutarSQL(objData, out objDataOut, out pStError);
+                pDataOUT = objDataOut;
+                return (nRetorno);
             }
             catch (TimeoutException objException)
             {
